@@ -8,6 +8,8 @@ namespace hdhomerun
         protected UInt64 StartTime;
         protected UInt64 NextDebugTime;
 
+        public TViewerVLC(string Title) : base(Title, GetExeName(), "vlc: ") { }
+
         public static string GetExeName()
         {
             string InstallDir = Module1.RegistryGetValueString("HKEY_LOCAL_MACHINE\\SOFTWARE\\VideoLAN\\VLC", "");
@@ -45,10 +47,40 @@ namespace hdhomerun
                 return false;
             }
 
+            if (StreamSock == null)
+                StreamSock = Module1.hdhomerun_sock_create_udp();
+
             UInt64 CurrentTime = Module1.getcurrenttime();
             this.StartTime = CurrentTime;
             this.NextDebugTime = CurrentTime + 1000;
             return true;
+        }
+
+        /// <summary>
+        /// Forwards the device's stream to the player's port until the request changes.
+        /// </summary>
+        protected override void ViewerThreadPlaying()
+        {
+            if (StreamSock == null)
+            {
+                base.ViewerThreadPlaying();
+                return;
+            }
+
+            UInt64 Bytes = 0;
+            while (!NewTuneRequestPending && ViewerThreadRunState)
+            {
+                byte[] Data = Module1.hdhomerun_device_stream_recv(hd, 1 << 20);
+                if (Data.Length > 0 && Module1.hdhomerun_sock_sendto(StreamSock, 0x7F000001, 5000, Data))
+                    Bytes += (UInt64)Data.Length;
+
+                UInt64 CurrentTime = Module1.getcurrenttime();
+                if (CurrentTime >= NextDebugTime)
+                {
+                    Module1.hdhomerun_debug_printf(Module1.dbg, "stream: {0} bytes in {1} ms", Bytes, CurrentTime - StartTime);
+                    NextDebugTime = CurrentTime + 1000;
+                }
+            }
         }
 
         protected override void ViewerThreadStopPlaying()
@@ -56,6 +88,12 @@ namespace hdhomerun
             hdhomerun_device_t* device = hd;
             if (device != null)
                 Module1.hdhomerun_device_stream_stop(device);
+
+            if (StreamSock != null)
+            {
+                Module1.hdhomerun_sock_destroy(StreamSock);
+                StreamSock = null;
+            }
 
             base.ViewerThreadStopPlaying();
         }

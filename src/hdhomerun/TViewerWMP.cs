@@ -4,6 +4,8 @@ namespace hdhomerun
 {
     public class TViewerWMP : TViewerExe
     {
+        public TViewerWMP(string Title) : base(Title, GetExeName(), "wmp: ") { }
+
         public static string GetExeName()
         {
             String InstallDir = Module1.RegistryGetValueString("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MediaPlayer", "Installation Directory");

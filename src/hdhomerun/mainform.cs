@@ -1944,6 +1944,16 @@ namespace hdhomerun
                 return;
             }
 
+            unsafe
+            {
+                string error;
+                if (SelectedTuner != null && Module1.hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/program", SelectedTuner.TunerIndex), SelectedProgramStr.Substring(0, SelectedProgramStr.IndexOf(':')), out error) < 0)
+                {
+                    CommunicationError();
+                    return;
+                }
+            }
+
             THDHomeRunDeviceTuner tuner = SelectedTuner;
             if ((tuner != null) && (PlayingTuner == tuner) && ViewerManager.IsPlaying() == true)
             {
@@ -1997,7 +2007,7 @@ namespace hdhomerun
             if (!plotForm.Visible)
             {
                 plotForm.Show();
-                plotForm.Reset(SelectedTuner, true);
+                plotForm.Reset(SelectedDevice.TunerFind(SelectedDevice.Name + "-0"), true);
             }
             else
             {

@@ -871,6 +871,12 @@ namespace hdhomerun
     {
     }
 
+    [return: MarshalAs(UnmanagedType.U1)]
+    public virtual bool Start(TViewerTuneRequest TuneRequest)
+    {
+      return false;
+    }
+
     public virtual void Destroy()
     {
     }
