@@ -97,6 +97,34 @@ namespace Tests
             Application.DoEvents();
         }
 
+        /// <summary>
+        /// Runs Action, answering each dialog it opens with Answer; gives the dialogs' texts.
+        /// </summary>
+        public static System.Collections.Generic.List<string> Answering(DialogResult Answer, Action Action)
+        {
+            System.Collections.Generic.List<string> texts = new System.Collections.Generic.List<string>();
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    texts.Add(string.Join(" ", dialog.Controls.Cast<Control>().Select(c => c.Text).Concat(new[] { dialog.Text })));
+                    dialog.DialogResult = Answer;
+                }
+            };
+            timer.Start();
+            try
+            {
+                Action();
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+            return texts;
+        }
+
         public static void Refresh(MainForm Form)
         {
             Call(Form, "UpdateStatus", false);
