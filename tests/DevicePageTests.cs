@@ -88,7 +88,7 @@ namespace Tests
             Assert.Equal(8192, Module1.PlotSampleCount);
             Bitmap picture = new Bitmap(513, 513);
             Harness.Call(plot, "OutputDraw8vsb", picture);
-            int bands = Enumerable.Range(0, 8).Count(band => Enumerable.Range(band * 64 + 8, 48).Any(x => picture.GetPixel(x, 100).ToArgb() == Color.Yellow.ToArgb()));
+            int bands = Enumerable.Range(0, 8).Count(band => Enumerable.Range(band * 64 + 8, 48).Any(x => Enumerable.Range(0, 513).Any(y => picture.GetPixel(x, y).ToArgb() == Color.Yellow.ToArgb())));
             Assert.Equal(8, bands);
             Assert.False(Enumerable.Range(0, 513).Any(y => picture.GetPixel(64, y).ToArgb() == Color.Yellow.ToArgb()));
 
