@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -26,7 +28,11 @@ namespace Tests
         [Fact]
         public void ViewingSendsTheChosenProgramToThePlayerPort()
         {
-            Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\VideoLAN\\VLC", "", "/bin/true");
+            // The player here only records its process id and waits.
+            string player = Path.GetTempFileName();
+            File.WriteAllText(player, "#!/bin/sh\necho $$ > $0.pid\nexec sleep 60\n");
+            Process.Start("chmod", "+x " + player).WaitForExit();
+            Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\VideoLAN\\VLC", "", player);
             DeviceStandIn.Tuner standin = Harness.Device(0x1010ABCD).Tuners[0];
             standin.Vars["channelmap"] = "us-bcast";
             standin.Vars["channel"] = "auto:7";
@@ -60,6 +66,9 @@ namespace Tests
                 Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\VideoLAN");
             }
             Assert.Equal("none", standin.Vars["target"]);
+            Assert.False(Directory.Exists("/proc/" + File.ReadAllText(player + ".pid").Trim()));
+            File.Delete(player);
+            File.Delete(player + ".pid");
         }
 
         [Fact]

@@ -73,6 +73,8 @@ namespace hdhomerun
                 byte[] Data = Module1.hdhomerun_device_stream_recv(hd, 1 << 20);
                 if (Data.Length > 0 && Module1.hdhomerun_sock_sendto(StreamSock, 0x7F000001, 5000, Data))
                     Bytes += (UInt64)Data.Length;
+                else
+                    ViewerThreadSleep(16);
 
                 UInt64 CurrentTime = Module1.getcurrenttime();
                 if (CurrentTime >= NextDebugTime)
@@ -81,6 +83,9 @@ namespace hdhomerun
                     NextDebugTime = CurrentTime + 1000;
                 }
             }
+
+            // The interrupt that ended the loop is taken here, not in the next blocking call.
+            ViewerThreadSleep(0);
         }
 
         protected override void ViewerThreadStopPlaying()

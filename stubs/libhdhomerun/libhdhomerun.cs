@@ -486,12 +486,16 @@ namespace hdhomerun
 
         /// <summary>
         /// The stream data that arrived since the last call, at most max_size bytes; empty when
-        /// none came within 64 ms.
+        /// none came within 64 ms or the stream is not started.
         /// </summary>
         public static byte[] hdhomerun_device_stream_recv(hdhomerun_device_t* hd, int max_size)
         {
             DeviceHandle device = HandleTarget<DeviceHandle>(hd);
             MemoryStream data = new MemoryStream();
+            if (device.Stream == null)
+            {
+                return data.ToArray();
+            }
             try
             {
                 IPEndPoint from = null;
