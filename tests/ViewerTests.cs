@@ -13,6 +13,15 @@ namespace Tests
 {
     public class ViewerTests : StandInTests
     {
+        /// <summary>
+        /// A player that writes its process id and arguments to its name + ".txt" and waits.
+        /// </summary>
+        private static void RecordingPlayer(string Path)
+        {
+            File.WriteAllText(Path, "#!/bin/sh\necho $$ $@ > $0.txt\nexec sleep 60\n");
+            Process.Start("chmod", "+x " + Path).WaitForExit();
+        }
+
         private static int Receive(UdpClient Listener)
         {
             int bytes = 0;
@@ -28,10 +37,8 @@ namespace Tests
         [Fact]
         public void ViewingSendsTheChosenProgramToThePlayerPort()
         {
-            // The player here only records its process id and waits.
             string player = Path.GetTempFileName();
-            File.WriteAllText(player, "#!/bin/sh\necho $$ > $0.pid\nexec sleep 60\n");
-            Process.Start("chmod", "+x " + player).WaitForExit();
+            RecordingPlayer(player);
             Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\VideoLAN\\VLC", "", player);
             DeviceStandIn.Tuner standin = Harness.Device(0x1010ABCD).Tuners[0];
             standin.Vars["channelmap"] = "us-bcast";
@@ -66,9 +73,9 @@ namespace Tests
                 Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\VideoLAN");
             }
             Assert.Equal("none", standin.Vars["target"]);
-            Assert.False(Directory.Exists("/proc/" + File.ReadAllText(player + ".pid").Trim()));
+            Assert.False(Directory.Exists("/proc/" + File.ReadAllText(player + ".txt").Split(' ')[0]));
             File.Delete(player);
-            File.Delete(player + ".pid");
+            File.Delete(player + ".txt");
         }
 
         [Fact]
@@ -109,13 +116,42 @@ namespace Tests
         }
 
         [Fact]
-        public void WmpIsGivenTheTunersUrl()
+        public void ViewButtonStartsWmpWithTheTranscodeProfileAndClosingEndsIt()
         {
-            TViewerTuneRequest request = new TViewerTuneRequest();
-            request.Tuner = new THDHomeRunDevice(0x10A1B2C3).AddInput(false, 0).AddTuner(2);
-            TViewerWMP viewer = new TViewerWMP("test");
-            Assert.Equal(" hdhomerun://10A1B2C3-2/current", Harness.Call(viewer, "ViewerThreadGetCommandLine", request));
-            viewer.Destroy();
+            string folder = Path.Combine(Path.GetTempPath(), "wmp-test");
+            Directory.CreateDirectory(folder);
+            string player = Path.Combine(folder, "wmplayer.exe");
+            RecordingPlayer(player);
+            Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\Microsoft\\MediaPlayer", "Installation Directory", folder);
+            DeviceStandIn.Tuner standin = Harness.Device(0x10C3D4E5).Tuners[1];
+            standin.Vars["channelmap"] = "us-bcast";
+            standin.Vars["channel"] = "auto:7";
+            try
+            {
+                MainForm form = Harness.ShowMainForm();
+                Harness.Select(form, "10C3D4E5-1");
+                Harness.Refresh(form);
+                Harness.Field<ComboBox>(form, "TranscodeEdit").SelectedItem = "heavy";
+                Harness.Field<ComboBox>(form, "ProgramList").SelectedIndex = 0;
+                Harness.Call(form, "ViewBtn_Click", null, null);
+                for (int i = 0; i < 50 && !File.Exists(player + ".txt"); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Thread.Sleep(200);
+                string[] started = File.ReadAllText(player + ".txt").Trim().Split(' ');
+                Assert.Equal("hdhomerun://10C3D4E5-1/current", started[1]);
+                Assert.Equal("heavy", standin.Vars["transcode"]);
+                Assert.Equal("3", standin.Vars["program"]);
+                form.Close();
+                Assert.False(Directory.Exists("/proc/" + started[0]));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\Microsoft\\MediaPlayer");
+                Directory.Delete(folder, true);
+                standin.LockKey = null;
+            }
         }
     }
 }

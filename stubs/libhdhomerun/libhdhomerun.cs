@@ -132,7 +132,7 @@ namespace hdhomerun
             {
                 if (log.Writer == null && log.FileName != null)
                 {
-                    log.Writer = new StreamWriter(log.FileName, true);
+                    log.Writer = new StreamWriter(log.FileName, true) { AutoFlush = true };
                 }
             }
         }
