@@ -125,6 +125,18 @@ namespace Tests
             return texts;
         }
 
+        /// <summary>
+        /// Waits up to five seconds for Condition.
+        /// </summary>
+        public static bool WaitFor(Func<bool> Condition)
+        {
+            for (int i = 0; i < 50 && !Condition(); i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+            return Condition();
+        }
+
         public static void Refresh(MainForm Form)
         {
             Call(Form, "UpdateStatus", false);

@@ -62,8 +62,7 @@ namespace Tests
 
                     request.ProgramNumber = 1;
                     Assert.True(manager.Start(request));
-                    Thread.Sleep(500);
-                    Assert.Equal("1", standin.Vars["program"]);
+                    Assert.True(Harness.WaitFor(() => standin.Vars["program"] == "1"));
                     Assert.True(Receive(listener) > 0);
                 }
             }
@@ -134,11 +133,7 @@ namespace Tests
                 Harness.Field<ComboBox>(form, "TranscodeEdit").SelectedItem = "heavy";
                 Harness.Field<ComboBox>(form, "ProgramList").SelectedIndex = 0;
                 Harness.Call(form, "ViewBtn_Click", null, null);
-                for (int i = 0; i < 50 && !File.Exists(player + ".txt"); i++)
-                {
-                    Thread.Sleep(100);
-                }
-                Thread.Sleep(200);
+                Assert.True(Harness.WaitFor(() => File.Exists(player + ".txt") && standin.Vars["transcode"] == "heavy"));
                 string[] started = File.ReadAllText(player + ".txt").Trim().Split(' ');
                 Assert.Equal("hdhomerun://10C3D4E5-1/current", started[1]);
                 Assert.Equal("heavy", standin.Vars["transcode"]);

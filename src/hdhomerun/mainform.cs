@@ -1947,7 +1947,8 @@ namespace hdhomerun
             unsafe
             {
                 string error;
-                if (SelectedTuner != null && Module1.hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/program", SelectedTuner.TunerIndex), SelectedProgramStr.Substring(0, SelectedProgramStr.IndexOf(':')), out error) < 0)
+                int index = SelectedProgramStr.IndexOf(':');
+                if ((SelectedTuner != null) && (index > 0) && Module1.hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/program", SelectedTuner.TunerIndex), SelectedProgramStr.Substring(0, index), out error) < 0)
                 {
                     CommunicationError();
                     return;
