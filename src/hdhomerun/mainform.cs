@@ -1932,8 +1932,8 @@ namespace hdhomerun
         }
 
         /// <summary>
-        /// The selection is always recorded. A change made by the user on the tuner that is playing
-        /// restarts viewing with the new program.
+        /// The selection is always recorded. A change made by the user sets the tuner's program,
+        /// and on the tuner that is playing restarts viewing with the new program.
         /// </summary>
         private void ProgramList_SelectedIndexChanged(object sender, EventArgs e)
         {
