@@ -1944,15 +1944,10 @@ namespace hdhomerun
                 return;
             }
 
-            unsafe
+            int index = SelectedProgramStr.IndexOf(':');
+            if ((SelectedTuner != null) && (index > 0) && !SetTunerVar("program", SelectedProgramStr.Substring(0, index)))
             {
-                string error;
-                int index = SelectedProgramStr.IndexOf(':');
-                if ((SelectedTuner != null) && (index > 0) && Module1.hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/program", SelectedTuner.TunerIndex), SelectedProgramStr.Substring(0, index), out error) < 0)
-                {
-                    CommunicationError();
-                    return;
-                }
+                return;
             }
 
             THDHomeRunDeviceTuner tuner = SelectedTuner;

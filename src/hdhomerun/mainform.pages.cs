@@ -167,6 +167,42 @@ namespace hdhomerun
             UpdateTunerPagePlpsComplete(Math.Min(count, PlpStatusList.Count), count > 0);
         }
 
+        /// <summary>
+        /// Sets a variable of the selected tuner, such as "channel". False when the device does not
+        /// answer, which ends in CommunicationError.
+        /// </summary>
+        private unsafe bool SetTunerVar(string Name, string Value)
+        {
+            string error;
+            if (hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/{1}", SelectedTuner.TunerIndex, Name), Value, out error) < 0)
+            {
+                CommunicationError();
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Sets a variable of the selected device. False when it does not answer, which ends in
+        /// CommunicationError, or when it refuses the value, which shows its message.
+        /// </summary>
+        private unsafe bool SetDeviceVar(string Name, string Value)
+        {
+            string error;
+            int ret = hdhomerun_device_set_var(SelectedDevice.hd, Name, Value, out error);
+            if (ret < 0)
+            {
+                CommunicationError();
+                return false;
+            }
+            if (ret == 0)
+            {
+                MessageBox.Show(error, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return false;
+            }
+            return true;
+        }
+
         private unsafe void PlpsListBox_ItemCheck(object sender, ItemCheckEventArgs e)
         {
             if (SuppressSetChannel || (SelectedTuner == null))
@@ -183,11 +219,7 @@ namespace hdhomerun
                 }
             }
 
-            string error;
-            if (hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/plp", SelectedTuner.TunerIndex), string.Join(" ", selected), out error) < 0)
-            {
-                CommunicationError();
-            }
+            SetTunerVar("plp", string.Join(" ", selected));
         }
 
         private unsafe void ChannelModulationEdit_SelectedIndexChanged(object sender, EventArgs e)
@@ -197,11 +229,7 @@ namespace hdhomerun
                 return;
             }
 
-            string error;
-            if (hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/channelmap", SelectedTuner.TunerIndex), ChannelModulationEdit.Text, out error) < 0)
-            {
-                CommunicationError();
-            }
+            SetTunerVar("channelmap", ChannelModulationEdit.Text);
         }
 
         /// <summary>
@@ -224,12 +252,8 @@ namespace hdhomerun
 
             LastChannel = channel;
             ClearProgramList();
-            string error;
             string value = (channel == 0) ? "none" : string.Format("auto:{0:D}", channel);
-            if (hdhomerun_device_set_var(SelectedTuner.hd, string.Format("/tuner{0:D}/channel", SelectedTuner.TunerIndex), value, out error) < 0)
-            {
-                CommunicationError();
-            }
+            SetTunerVar("channel", value);
         }
 
         private void ScanUpBtn_Click(object sender, EventArgs e)
@@ -341,19 +365,10 @@ namespace hdhomerun
         /// </summary>
         private unsafe void ScriptApplyBtn_Click(object sender, EventArgs e)
         {
-            string error;
-            int ret = hdhomerun_device_set_var(SelectedDevice.hd, "/sys/script", ScriptEdit.Text.Replace("\r\n", "\n"), out error);
-            if (ret < 0)
+            if (SetDeviceVar("/sys/script", ScriptEdit.Text.Replace("\r\n", "\n")))
             {
-                CommunicationError();
-                return;
+                ScriptModified = false;
             }
-            if (ret == 0)
-            {
-                MessageBox.Show(error, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-                return;
-            }
-            ScriptModified = false;
         }
 
         private unsafe void UpdateSystemPageFirmware()
@@ -441,17 +456,7 @@ namespace hdhomerun
                 settings = string.Join(" ", "static", IpAddressAddressEdit.Text, IpAddressSubnetEdit.Text, IpAddressGatewayEdit.Text, IpAddressDnsEdit.Text);
             }
 
-            string error;
-            int ret = hdhomerun_device_set_var(SelectedDevice.hd, "/sys/ipaddr", settings, out error);
-            if (ret < 0)
-            {
-                CommunicationError();
-                return;
-            }
-            if (ret == 0)
-            {
-                MessageBox.Show(error, Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
-            }
+            SetDeviceVar("/sys/ipaddr", settings);
         }
     }
 }

@@ -89,6 +89,19 @@ namespace DeviceStandIn
             return samples.ToString().Trim();
         }
 
+        /// <summary>
+        /// The tuner that a split name such as /tuner1/channel speaks of, or null.
+        /// </summary>
+        private Tuner TunerOf(string[] path)
+        {
+            int index;
+            if (path.Length == 3 && path[1].StartsWith("tuner") && int.TryParse(path[1].Substring(5), out index) && index < Tuners.Count)
+            {
+                return Tuners[index];
+            }
+            return null;
+        }
+
         public string Get(string name, string key, IPAddress client, out bool ok)
         {
             ok = true;
@@ -109,10 +122,9 @@ namespace DeviceStandIn
             {
                 return PlotSample("qpsk");
             }
-            int index;
-            if (path.Length == 3 && path[1].StartsWith("tuner") && int.TryParse(path[1].Substring(5), out index) && index < Tuners.Count)
+            Tuner tuner = TunerOf(path);
+            if (tuner != null)
             {
-                Tuner tuner = Tuners[index];
                 Channel channel = TunedChannel(tuner);
                 switch (path[2])
                 {
@@ -169,10 +181,9 @@ namespace DeviceStandIn
                     }
                     return value;
             }
-            int index;
-            if (path.Length == 3 && path[1].StartsWith("tuner") && int.TryParse(path[1].Substring(5), out index) && index < Tuners.Count)
+            Tuner tuner = TunerOf(path);
+            if (tuner != null)
             {
-                Tuner tuner = Tuners[index];
                 if (path[2] == "lockkey")
                 {
                     if (value == "force" || tuner.LockKey == null || tuner.LockKey == key)
