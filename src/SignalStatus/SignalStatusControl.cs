@@ -111,6 +111,7 @@ namespace SignalStatus
             {
                 System.Drawing.Brush blackBrush = new System.Drawing.SolidBrush(this.BarColor);
                 e.Graphics.FillRectangle(blackBrush, 0, 0, BarWidth, (Int32)Height);
+                blackBrush.Dispose();
             }
 
             System.Drawing.Brush brush = new System.Drawing.SolidBrush(this.ForeColor);
@@ -118,6 +119,7 @@ namespace SignalStatus
             double StringX = Width / 2 - Size.Width / 2;
             double StringY = Height / 2 - Size.Height / 2;
             e.Graphics.DrawString(this.Text, this.Font, brush, (Single)StringX, (Single)StringY);
+            brush.Dispose();
 
             GC.KeepAlive(this);
         }

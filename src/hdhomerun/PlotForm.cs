@@ -214,6 +214,7 @@ namespace hdhomerun
             }
 
             e.Graphics.DrawImage(bitmap, 0, 0, 513, 513);
+            bitmap.Dispose();
 
             GC.KeepAlive(this);
         }

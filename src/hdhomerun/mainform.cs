@@ -2419,9 +2419,8 @@ namespace hdhomerun
                 {
                     if (DeleteRegex.Match(line).Success)
                     {
-                        // The insert point is the count of kept lines at a matched line. A
-                        // recorded 0 can still be replaced by a later match.
-                        if (insert_point <= 0)
+                        // The insert point is the count of kept lines at the first matched line.
+                        if (insert_point < 0)
                         {
                             insert_point = lines.Count;
                         }
