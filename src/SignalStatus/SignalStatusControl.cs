@@ -21,7 +21,6 @@ namespace SignalStatus
                 this.FPosition = 0;
                 System.Drawing.Color tempColor = System.Drawing.Color.Black;
                 this.FBarColor = tempColor;
-                GC.KeepAlive(this);
                 constructed = true;
             }
             finally
@@ -39,8 +38,6 @@ namespace SignalStatus
             System.ComponentModel.Container componentsLocalVar = this.components;
             if (componentsLocalVar != null)
                 componentsLocalVar.Dispose();
-
-            GC.KeepAlive(this);
         }
 
         #region Component Designer generated code
@@ -92,7 +89,6 @@ namespace SignalStatus
             {
                 if (this.FBarColor == value)
                 {
-                    GC.KeepAlive(this);
                     return;
                 }
                 this.FBarColor = value;
@@ -120,12 +116,9 @@ namespace SignalStatus
             double StringY = Height / 2 - Size.Height / 2;
             e.Graphics.DrawString(this.Text, this.Font, brush, (Single)StringX, (Single)StringY);
             brush.Dispose();
-
-            GC.KeepAlive(this);
         }
 
-        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected override void Dispose(bool A_0)
         {
             if (A_0)
             {

@@ -41,11 +41,9 @@ namespace hdhomerun
             System.ComponentModel.IContainer componentsLocalVar = this.components;
             if (componentsLocalVar != null)
                 componentsLocalVar.Dispose();
-
-            GC.KeepAlive(this);
         }
 
-        public void Reset(THDHomeRunDeviceTuner Dev, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool OobMode)
+        public void Reset(THDHomeRunDeviceTuner Dev, bool OobMode)
         {
             this.Dev = Dev;
             this.OobMode = OobMode;
@@ -57,7 +55,6 @@ namespace hdhomerun
             this.PlotProgress.Maximum = 8192;
             this.SampleTimer.Enabled = true;
             this.DisplayTimer.Enabled = true;
-            GC.KeepAlive(this);
         }
 
         private void InitializeComponent()
@@ -158,8 +155,6 @@ namespace hdhomerun
                 Y += GridSpacingY;
             }
             while (Y <= 512);
-
-            GC.KeepAlive(this);
         }
 
         private void PlotBox_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
@@ -215,8 +210,6 @@ namespace hdhomerun
 
             e.Graphics.DrawImage(bitmap, 0, 0, 513, 513);
             bitmap.Dispose();
-
-            GC.KeepAlive(this);
         }
 
         private void PlotForm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
@@ -225,7 +218,6 @@ namespace hdhomerun
             {
                 this.Visible = false;
                 e.Cancel = true;
-                GC.KeepAlive(this);
             }
         }
 
@@ -233,20 +225,15 @@ namespace hdhomerun
         {
             this.PlotProgress.Value = Module1.PlotSampleCount;
             this.PlotBox.Invalidate();
-
-            GC.KeepAlive(this);
         }
 
         private void PlotForm_VisibleChanged(object sender, System.EventArgs e)
         {
             this.SampleTimer.Enabled = this.Visible;
             this.DisplayTimer.Enabled = this.Visible;
-
-            GC.KeepAlive(this);
         }
 
-        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0)
+        protected override void Dispose(bool A_0)
         {
             if (A_0)
             {

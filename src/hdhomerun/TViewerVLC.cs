@@ -32,7 +32,6 @@ namespace hdhomerun
             string CmdOptions = "--deinterlace=-1";
             string CmdLine = String.Format("{0} {1} udp://@127.0.0.1:{2:D}", ViewerExeName, CmdOptions, 5000);
 
-            GC.KeepAlive(this);
             return CmdLine;
         }
 
@@ -43,7 +42,6 @@ namespace hdhomerun
 
             if (Module1.hdhomerun_device_stream_start(hd) <= 0)
             {
-                GC.KeepAlive(this);
                 return false;
             }
 

@@ -28,7 +28,6 @@ namespace hdhomerun
         {
             string CmdLine = String.Format("{0} hdhomerun://{1}/current", ViewerExeName, TuneRequest.Tuner.Name);
 
-            GC.KeepAlive(this);
             return CmdLine;
         }
     }

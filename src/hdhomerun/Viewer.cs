@@ -16,7 +16,6 @@ namespace hdhomerun
 
   public partial class TViewerManager
   {
-    [return: MarshalAs(UnmanagedType.U1)]
     protected bool AllocateViewer()
     {
       if (TViewerVLC.IsInstalled())
@@ -65,7 +64,6 @@ namespace hdhomerun
       ViewerThread.Start();
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public override bool Start(TViewerTuneRequest TuneRequest)
     {
       Lock.AcquireWriterLock(-1);
@@ -90,7 +88,6 @@ namespace hdhomerun
       }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected virtual unsafe bool ViewerThreadStartPlaying(TViewerTuneRequest TuneRequest)
     {
       THDHomeRunDeviceTuner tuner = TuneRequest.Tuner;
@@ -129,7 +126,6 @@ namespace hdhomerun
       return true;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected unsafe bool IsExeActive()
     {
       if (ViewerExeProcess == null)
@@ -196,8 +192,7 @@ namespace hdhomerun
     /// True when nobody else holds the tuner. Otherwise, with Prompt, the user may take it, which
     /// forces the lock key.
     /// </summary>
-    [return: MarshalAs(UnmanagedType.U1)]
-    public unsafe bool LockkeyCheckNone(string Title, hdhomerun_device_t* hd, [MarshalAs(UnmanagedType.U1)] bool Prompt)
+    public unsafe bool LockkeyCheckNone(string Title, hdhomerun_device_t* hd, bool Prompt)
     {
       string owner, error;
       if (hdhomerun_device_get_var(hd, string.Format("/tuner{0}/lockkey", hdhomerun_device_get_tuner(hd)), out owner, out error) <= 0)

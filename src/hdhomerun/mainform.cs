@@ -18,7 +18,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
 using System.Text.RegularExpressions;
-using System.Runtime.ExceptionServices;
 
 using SignalStatus;
 using hdhomerun;
@@ -182,7 +181,6 @@ namespace hdhomerun
         /// With A_0 true, the designer container is disposed first, and the finally block still
         /// runs base.Dispose(true) if that throws. With A_0 false, only the base class is disposed.
         /// </summary>
-        [HandleProcessCorruptedStateExceptions()]
         protected override void Dispose(bool A_0)
         {
             if (A_0)

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using System.Runtime.InteropServices;
 using static hdhomerun.Module1;
 
 namespace hdhomerun
@@ -41,16 +39,14 @@ namespace hdhomerun
       BDARegistered = false;
       DRIBDARegistered = false;
       hd = hdhomerun_device_create(Device.DeviceID, 0u, TunerIndex, dbg);
-      GC.KeepAlive(this);
     }
 
     private unsafe void Cleanup()
     {
       hdhomerun_device_destroy(hd);
-      GC.KeepAlive(this);
     }
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
       if (disposing)
       {
@@ -62,7 +58,6 @@ namespace hdhomerun
     {
       Dispose(disposing: true);
       GC.SuppressFinalize(this);
-      GC.KeepAlive(this);
     }
   }
 
@@ -86,7 +81,7 @@ namespace hdhomerun
 
     protected ValueType TunerEnum;
 
-    public unsafe THDHomeRunDeviceInput(THDHomeRunDevice Device, [MarshalAs(UnmanagedType.U1)] bool MultipleInputs, uint FirstTunerIndex)
+    public unsafe THDHomeRunDeviceInput(THDHomeRunDevice Device, bool MultipleInputs, uint FirstTunerIndex)
     {
       this.Device = Device;
       TunerCount = 0u;
@@ -104,7 +99,6 @@ namespace hdhomerun
       TunerList = new Dictionary<uint, THDHomeRunDeviceTuner>();
       TunerEnum = null;
       hd = hdhomerun_device_create(Device.DeviceID, 0u, FirstTunerIndex, dbg);
-      GC.KeepAlive(this);
     }
 
     private unsafe void Cleanup()
@@ -146,12 +140,10 @@ namespace hdhomerun
     {
       if (!Lock.IsWriterLockHeld)
       {
-        GC.KeepAlive(this);
         return;
       }
       TunerEnum = null;
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
     }
 
     public THDHomeRunDeviceTuner AddTuner(uint TunerIndex)
@@ -167,7 +159,6 @@ namespace hdhomerun
         TunerCount++;
       }
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
       return value;
     }
 
@@ -176,10 +167,9 @@ namespace hdhomerun
       Lock.AcquireWriterLock(-1);
       TunerList.Remove(Tuner.TunerIndex);
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
     }
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
       if (disposing)
       {
@@ -191,7 +181,6 @@ namespace hdhomerun
     {
       Dispose(disposing: true);
       GC.SuppressFinalize(this);
-      GC.KeepAlive(this);
     }
   }
 
@@ -238,7 +227,6 @@ namespace hdhomerun
       CachedDetectSupportedChannelmaps = null;
       CachedDetectSupportedTranscodeProfiles = null;
       hd = hdhomerun_device_create(DeviceID, 0u, 0u, dbg);
-      GC.KeepAlive(this);
     }
 
     private unsafe void Cleanup()
@@ -280,12 +268,10 @@ namespace hdhomerun
     {
       if (!Lock.IsWriterLockHeld)
       {
-        GC.KeepAlive(this);
         return;
       }
       InputEnum = null;
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
     }
 
     public THDHomeRunDeviceTuner TunerFind(string Name)
@@ -341,12 +327,10 @@ namespace hdhomerun
       string firmwareModel = GetFirmwareModel();
       if (firmwareModel.Contains("atsc"))
       {
-        GC.KeepAlive(this);
         return "kr-bcast kr-cable us-bcast us-cable us-hrc us-irc";
       }
       if (firmwareModel.Contains("cablecard"))
       {
-        GC.KeepAlive(this);
         return "kr-cable us-cable us-hrc us-irc";
       }
       if (firmwareModel.Contains("dvbt"))
@@ -355,17 +339,14 @@ namespace hdhomerun
         {
           return "au-bcast au-cable eu-bcast eu-cable tw-bcast tw-cable";
         }
-        GC.KeepAlive(this);
         return "au-bcast eu-bcast tw-bcast";
       }
       if (firmwareModel.Contains("dvbc"))
       {
-        GC.KeepAlive(this);
         return "au-cable eu-cable tw-cable";
       }
       if (firmwareModel.Contains("isdbt"))
       {
-        GC.KeepAlive(this);
         return "jp-bcast us-bcast";
       }
       return "";
@@ -384,7 +365,6 @@ namespace hdhomerun
     {
       if (GetFirmwareModel().StartsWith("hdhomeruntc"))
       {
-        GC.KeepAlive(this);
         return "heavy mobile";
       }
       return "";
@@ -399,7 +379,7 @@ namespace hdhomerun
       return CachedDetectSupportedTranscodeProfiles;
     }
 
-    public THDHomeRunDeviceInput AddInput([MarshalAs(UnmanagedType.U1)] bool MultipleInputs, uint FirstTunerIndex)
+    public THDHomeRunDeviceInput AddInput(bool MultipleInputs, uint FirstTunerIndex)
     {
       THDHomeRunDeviceInput value = null;
       Lock.AcquireWriterLock(-1);
@@ -411,7 +391,6 @@ namespace hdhomerun
         InputList.Add(FirstTunerIndex, value);
       }
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
       return value;
     }
 
@@ -420,10 +399,8 @@ namespace hdhomerun
       Lock.AcquireWriterLock(-1);
       InputList.Remove(Input.FirstTunerIndex);
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected bool DetectLegacy(uint DeviceID)
     {
       switch ((DeviceID >> 20) - 256)
@@ -454,7 +431,6 @@ namespace hdhomerun
           if (modelStr != null)
           {
             string text = CStringToSystemString(modelStr);
-            GC.KeepAlive(this);
             return text;
           }
         }
@@ -464,11 +440,10 @@ namespace hdhomerun
       {
         return text2;
       }
-      GC.KeepAlive(this);
       return "unknown";
     }
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
       if (disposing)
       {
@@ -480,7 +455,6 @@ namespace hdhomerun
     {
       Dispose(disposing: true);
       GC.SuppressFinalize(this);
-      GC.KeepAlive(this);
     }
   }
 
@@ -511,7 +485,6 @@ namespace hdhomerun
       Lock.AcquireReaderLock(-1);
       ushort fFoundErrorCode = FFoundErrorCode;
       Lock.ReleaseReaderLock();
-      GC.KeepAlive(this);
       return fFoundErrorCode;
     }
 
@@ -519,12 +492,10 @@ namespace hdhomerun
     {
       if (!Lock.IsWriterLockHeld)
       {
-        GC.KeepAlive(this);
         return;
       }
       DeviceEnum = null;
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
     }
 
     public THDHomeRunDeviceInput InputFind(string Name)
@@ -535,7 +506,6 @@ namespace hdhomerun
         return null;
       }
       THDHomeRunDeviceInput result = tHDHomeRunDevice.InputFind(Name);
-      GC.KeepAlive(this);
       return result;
     }
 
@@ -568,7 +538,6 @@ namespace hdhomerun
         return null;
       }
       THDHomeRunDeviceTuner result = tHDHomeRunDevice.TunerFind(Name);
-      GC.KeepAlive(this);
       return result;
     }
 
@@ -609,7 +578,6 @@ namespace hdhomerun
       DetectExecuteCleanup();
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected bool DetectMultipleInputs(uint DeviceID)
     {
       uint num = DeviceID >> 20;
@@ -754,7 +722,7 @@ namespace hdhomerun
       DeviceIterateComplete();
     }
 
-    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    protected virtual void Dispose(bool disposing)
     {
       if (disposing)
       {
@@ -766,7 +734,6 @@ namespace hdhomerun
     {
       Dispose(disposing: true);
       GC.SuppressFinalize(this);
-      GC.KeepAlive(this);
     }
   }
 
@@ -808,7 +775,6 @@ namespace hdhomerun
       TranscodeProfile = Source.TranscodeProfile;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool op_Equality(TViewerTuneRequest Reference)
     {
       if (Input != Reference.Input)
@@ -821,12 +787,10 @@ namespace hdhomerun
       }
       if (VChannel != Reference.VChannel)
       {
-        GC.KeepAlive(this);
         return false;
       }
       if (Modulation != Reference.Modulation)
       {
-        GC.KeepAlive(this);
         return false;
       }
       if (Frequency != Reference.Frequency)
@@ -839,13 +803,11 @@ namespace hdhomerun
       }
       if (TranscodeProfile != Reference.TranscodeProfile)
       {
-        GC.KeepAlive(this);
         return false;
       }
       return true;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool op_Inequality(TViewerTuneRequest Reference)
     {
       return !op_Equality(Reference);
@@ -861,7 +823,6 @@ namespace hdhomerun
       this.Title = Title;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool IsPlaying()
     {
       return false;
@@ -871,7 +832,6 @@ namespace hdhomerun
     {
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public virtual bool Start(TViewerTuneRequest TuneRequest)
     {
       return false;
@@ -894,7 +854,6 @@ namespace hdhomerun
       Viewer = null;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool IsPlaying()
     {
       TViewerBase viewer = Viewer;
@@ -903,11 +862,9 @@ namespace hdhomerun
         return false;
       }
       bool result = viewer.IsPlaying();
-      GC.KeepAlive(this);
       return result;
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool Start(TViewerTuneRequest TuneRequest)
     {
       if (Viewer == null && !AllocateViewer())
@@ -919,7 +876,6 @@ namespace hdhomerun
         return false;
       }
       bool result = Viewer.Start(TuneRequest);
-      GC.KeepAlive(this);
       return result;
     }
 
@@ -929,7 +885,6 @@ namespace hdhomerun
       if (viewer != null)
       {
         viewer.Stop();
-        GC.KeepAlive(this);
       }
     }
 
@@ -943,14 +898,12 @@ namespace hdhomerun
       }
     }
 
-    [return: MarshalAs(UnmanagedType.U1)]
     protected unsafe bool SelectTuner(TViewerTuneRequest TuneRequest)
     {
       InuseForm inuseForm = new InuseForm();
       if (TuneRequest.Tuner != null)
       {
         bool result = inuseForm.LockkeyCheckNone(Title, TuneRequest.Tuner.hd, true);
-        GC.KeepAlive(this);
         return result;
       }
       THDHomeRunDeviceTuner tHDHomeRunDeviceTuner = TuneRequest.Input.TunerFirst();
@@ -960,7 +913,6 @@ namespace hdhomerun
         if (inuseForm.LockkeyCheckNone(Title, TuneRequest.Tuner.hd, false))
         {
           TuneRequest.Input.TunerIterateComplete();
-          GC.KeepAlive(this);
           return true;
         }
         tHDHomeRunDeviceTuner = TuneRequest.Input.TunerNext();
@@ -972,11 +924,9 @@ namespace hdhomerun
       THDHomeRunDeviceTuner tuner = TuneRequest.Tuner;
       if (tuner == null)
       {
-        GC.KeepAlive(this);
         return false;
       }
       bool result2 = inuseForm.LockkeyCheckNone(Title, tuner.hd, true);
-      GC.KeepAlive(this);
       return result2;
     }
   }
@@ -1005,7 +955,6 @@ namespace hdhomerun
 
     protected bool NewTuneRequestPending;
 
-    [return: MarshalAs(UnmanagedType.U1)]
     public override bool IsPlaying()
     {
       return IsExeActive();
@@ -1019,7 +968,6 @@ namespace hdhomerun
       NewTuneRequestPending = true;
       ViewerThread.Interrupt();
       Lock.ReleaseWriterLock();
-      GC.KeepAlive(this);
     }
 
     public override void Destroy()
@@ -1029,7 +977,6 @@ namespace hdhomerun
       ViewerThread.Interrupt();
       Lock.ReleaseWriterLock();
       ViewerThread.Join();
-      GC.KeepAlive(this);
     }
 
     protected virtual string ViewerThreadGetCommandLine(TViewerTuneRequest TuneRequest)
@@ -1050,7 +997,6 @@ namespace hdhomerun
         this.hd = null;
       }
       hdhomerun_debug_set_prefix(dbg, null);
-      GC.KeepAlive(this);
     }
 
     protected virtual void ViewerThreadPlaying()
@@ -1102,7 +1048,6 @@ namespace hdhomerun
       }
       Lock.ReleaseWriterLock();
       ViewerThreadStopPlaying();
-      GC.KeepAlive(this);
     }
   }
 }
