@@ -19,8 +19,7 @@ namespace SignalStatus
                 this.InitializeComponent();
 
                 this.FPosition = 0;
-                System.Drawing.Color tempColor = System.Drawing.Color.Black;
-                this.FBarColor = tempColor;
+                this.FBarColor = System.Drawing.Color.Black;
                 constructed = true;
             }
             finally
@@ -35,9 +34,8 @@ namespace SignalStatus
         /// </summary>
         private void DisposeComponents()
         {
-            System.ComponentModel.Container componentsLocalVar = this.components;
-            if (componentsLocalVar != null)
-                componentsLocalVar.Dispose();
+            if (this.components != null)
+                this.components.Dispose();
         }
 
         #region Component Designer generated code
@@ -49,13 +47,11 @@ namespace SignalStatus
         {
             this.SuspendLayout();
 
-            System.Drawing.SizeF tempautoScaleDimensions = new System.Drawing.SizeF(7F, 13F);
-            base.AutoScaleDimensions = tempautoScaleDimensions;
+            base.AutoScaleDimensions = new System.Drawing.SizeF(7F, 13F);
             base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             base.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, 0);
             base.Name = "SignalStatusControl";
-            System.Drawing.Size tempSize = new System.Drawing.Size(175, 20);
-            this.Size = tempSize;
+            this.Size = new System.Drawing.Size(175, 20);
             this.Paint += new System.Windows.Forms.PaintEventHandler(this.SignalStatusControl_Paint);
 
             this.ResumeLayout(false);
@@ -98,16 +94,14 @@ namespace SignalStatus
 
         private void SignalStatusControl_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
         {
-            Int32 BarWidth;
             double Width = this.Width;
             double Height = this.Height;
-            double BarWidthDouble = this.Position / 100.0 * Width;
-            BarWidth = (Int32)BarWidthDouble;
+            Int32 BarWidth = (Int32)(this.Position / 100.0 * Width);
             if (BarWidth > 0)
             {
-                System.Drawing.Brush blackBrush = new System.Drawing.SolidBrush(this.BarColor);
-                e.Graphics.FillRectangle(blackBrush, 0, 0, BarWidth, (Int32)Height);
-                blackBrush.Dispose();
+                System.Drawing.Brush barBrush = new System.Drawing.SolidBrush(this.BarColor);
+                e.Graphics.FillRectangle(barBrush, 0, 0, BarWidth, this.Height);
+                barBrush.Dispose();
             }
 
             System.Drawing.Brush brush = new System.Drawing.SolidBrush(this.ForeColor);
@@ -118,9 +112,9 @@ namespace SignalStatus
             brush.Dispose();
         }
 
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

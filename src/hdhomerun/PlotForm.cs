@@ -38,9 +38,8 @@ namespace hdhomerun
         /// </summary>
         private void DisposeComponents()
         {
-            System.ComponentModel.IContainer componentsLocalVar = this.components;
-            if (componentsLocalVar != null)
-                componentsLocalVar.Dispose();
+            if (this.components != null)
+                this.components.Dispose();
         }
 
         public void Reset(THDHomeRunDeviceTuner Dev, bool OobMode)
@@ -70,11 +69,9 @@ namespace hdhomerun
             // 
             // PlotBox
             // 
-            System.Drawing.Point tempLocation = new System.Drawing.Point(3, 3);
-            this.PlotBox.Location = tempLocation;
+            this.PlotBox.Location = new System.Drawing.Point(3, 3);
             this.PlotBox.Name = "PlotBox";
-            System.Drawing.Size tempSize = new System.Drawing.Size(513, 513);
-            this.PlotBox.Size = tempSize;
+            this.PlotBox.Size = new System.Drawing.Size(513, 513);
             this.PlotBox.TabIndex = 1;
             this.PlotBox.TabStop = false;
             this.PlotBox.Paint += new System.Windows.Forms.PaintEventHandler(this.PlotBox_Paint);
@@ -90,24 +87,19 @@ namespace hdhomerun
             // 
             // PlotProgress
             // 
-            System.Drawing.Color tempForeColor = System.Drawing.SystemColors.ControlText;
-            this.PlotProgress.ForeColor = tempForeColor;
-            System.Drawing.Point tempLocation2 = new System.Drawing.Point(3, 517);
-            this.PlotProgress.Location = tempLocation2;
+            this.PlotProgress.ForeColor = System.Drawing.SystemColors.ControlText;
+            this.PlotProgress.Location = new System.Drawing.Point(3, 517);
             this.PlotProgress.Name = "PlotProgress";
-            System.Drawing.Size tempSize2 = new System.Drawing.Size(513, 12);
-            this.PlotProgress.Size = tempSize2;
+            this.PlotProgress.Size = new System.Drawing.Size(513, 12);
             this.PlotProgress.Step = 1;
             this.PlotProgress.Style = System.Windows.Forms.ProgressBarStyle.Continuous;
             this.PlotProgress.TabIndex = 15;
             // 
             // PlotForm
             // 
-            System.Drawing.SizeF tempautoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
-            base.AutoScaleDimensions = tempautoScaleDimensions;
+            base.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            System.Drawing.Size tempClientSize = new System.Drawing.Size(519, 531);
-            base.ClientSize = tempClientSize;
+            base.ClientSize = new System.Drawing.Size(519, 531);
             this.Controls.Add(this.PlotProgress);
             this.Controls.Add(this.PlotBox);
             base.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
@@ -132,8 +124,7 @@ namespace hdhomerun
                 Y = 0;
                 do
                 {
-                    Color BlackColor = Color.White;
-                    Output.SetPixel(X, Y, BlackColor);
+                    Output.SetPixel(X, Y, Color.White);
                     ++Y;
                 }
                 while (Y <= 512);
@@ -147,8 +138,7 @@ namespace hdhomerun
                 X = 0;
                 do
                 {
-                    Color BlackColor = Color.White;
-                    Output.SetPixel(X, Y, BlackColor);
+                    Output.SetPixel(X, Y, Color.White);
                     ++X;
                 }
                 while (X <= 512);
@@ -233,9 +223,9 @@ namespace hdhomerun
             this.DisplayTimer.Enabled = this.Visible;
         }
 
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {

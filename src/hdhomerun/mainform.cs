@@ -178,21 +178,19 @@ namespace hdhomerun
         }
 
         /// <summary>
-        /// With A_0 true, the designer container is disposed first, and the finally block still
-        /// runs base.Dispose(true) if that throws. With A_0 false, only the base class is disposed.
+        /// With disposing true, the designer container is disposed first, and the finally block
+        /// still runs base.Dispose(true) if that throws. With disposing false, only the base class
+        /// is disposed.
         /// </summary>
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
+                    if (components != null)
                     {
-                        IContainer components = this.components;
-                        if (components != null)
-                        {
-                            components.Dispose();
-                        }
+                        components.Dispose();
                     }
                 }
                 finally { base.Dispose(true); }
@@ -2661,7 +2659,7 @@ namespace hdhomerun
         private Label label8;
 
         /// <summary>
-        /// Holds designer components such as StatusTimer. Dispose releases them when A_0 is true.
+        /// Holds designer components such as StatusTimer. Dispose releases them when disposing is true.
         /// </summary>
         private System.ComponentModel.IContainer components;
     }
