@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using static hdhomerun.Module1;
@@ -10,7 +11,7 @@ namespace hdhomerun
   {
     public THDHomeRunDeviceTuner TunerFirst()
     {
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       TunerEnum = TunerList.GetEnumerator();
       return TunerNext();
     }
@@ -25,7 +26,7 @@ namespace hdhomerun
   {
     public THDHomeRunDeviceInput InputFirst()
     {
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       InputEnum = InputList.GetEnumerator();
       return InputNext();
     }
@@ -100,7 +101,7 @@ namespace hdhomerun
   {
     public THDHomeRunDevice DeviceFirst()
     {
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       DeviceEnum = DeviceList.GetEnumerator();
       return DeviceNext();
     }
@@ -132,7 +133,7 @@ namespace hdhomerun
     protected THDHomeRunDeviceTuner AddTuner(uint DeviceID, uint TunerIndex)
     {
       THDHomeRunDevice device;
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       if (!DeviceList.TryGetValue(DeviceID, out device))
       {
         device = new THDHomeRunDevice(DeviceID);

@@ -66,7 +66,7 @@ namespace hdhomerun
 
     public override bool Start(TViewerTuneRequest TuneRequest)
     {
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       NewTuneRequest.op_Assign(TuneRequest);
       NewTuneRequestPending = true;
       ViewerThread.Interrupt();

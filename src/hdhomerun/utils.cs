@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using static hdhomerun.Module1;
 
 namespace hdhomerun
@@ -31,9 +32,8 @@ namespace hdhomerun
       this.Device = Device;
       this.Input = Input;
       this.TunerIndex = TunerIndex;
-      string text = string.Format("{0}-{1:D}", Device.Name, TunerIndex);
-      Name = text;
-      RegistryKey = string.Format("HKEY_LOCAL_MACHINE\\SOFTWARE\\Bririfen\\HDHomeRun\\Tuners\\{0}", text);
+      Name = string.Format("{0}-{1:D}", Device.Name, TunerIndex);
+      RegistryKey = string.Format("HKEY_LOCAL_MACHINE\\SOFTWARE\\Bririfen\\HDHomeRun\\Tuners\\{0}", Name);
       Discovered = false;
       RegRegistered = false;
       BDARegistered = false;
@@ -104,36 +104,36 @@ namespace hdhomerun
     private unsafe void Cleanup()
     {
       hdhomerun_device_destroy(hd);
-      THDHomeRunDeviceTuner tHDHomeRunDeviceTuner = TunerFirst();
+      THDHomeRunDeviceTuner tuner = TunerFirst();
       TunerIterateComplete();
-      if (tHDHomeRunDeviceTuner != null)
+      if (tuner != null)
       {
         do
         {
-          RemoveTuner(tHDHomeRunDeviceTuner);
-          tHDHomeRunDeviceTuner = TunerFirst();
+          RemoveTuner(tuner);
+          tuner = TunerFirst();
           TunerIterateComplete();
         }
-        while (tHDHomeRunDeviceTuner != null);
+        while (tuner != null);
       }
     }
 
     public THDHomeRunDeviceTuner TunerFind(string Name)
     {
-      THDHomeRunDeviceTuner tHDHomeRunDeviceTuner = TunerFirst();
-      if (tHDHomeRunDeviceTuner != null)
+      THDHomeRunDeviceTuner tuner = TunerFirst();
+      if (tuner != null)
       {
-        while (!(tHDHomeRunDeviceTuner.Name == Name))
+        while (tuner.Name != Name)
         {
-          tHDHomeRunDeviceTuner = TunerNext();
-          if (tHDHomeRunDeviceTuner == null)
+          tuner = TunerNext();
+          if (tuner == null)
           {
             break;
           }
         }
       }
       TunerIterateComplete();
-      return tHDHomeRunDeviceTuner;
+      return tuner;
     }
 
     public void TunerIterateComplete()
@@ -148,23 +148,22 @@ namespace hdhomerun
 
     public THDHomeRunDeviceTuner AddTuner(uint TunerIndex)
     {
-      THDHomeRunDeviceTuner value = null;
-      Lock.AcquireWriterLock(-1);
-      value = null;
-      TunerList.TryGetValue(TunerIndex, out value);
-      if (value == null)
+      THDHomeRunDeviceTuner tuner;
+      Lock.AcquireWriterLock(Timeout.Infinite);
+      TunerList.TryGetValue(TunerIndex, out tuner);
+      if (tuner == null)
       {
-        value = new THDHomeRunDeviceTuner(Device, this, TunerIndex);
-        TunerList.Add(TunerIndex, value);
+        tuner = new THDHomeRunDeviceTuner(Device, this, TunerIndex);
+        TunerList.Add(TunerIndex, tuner);
         TunerCount++;
       }
       Lock.ReleaseWriterLock();
-      return value;
+      return tuner;
     }
 
     public void RemoveTuner(THDHomeRunDeviceTuner Tuner)
     {
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       TunerList.Remove(Tuner.TunerIndex);
       Lock.ReleaseWriterLock();
     }
@@ -232,36 +231,36 @@ namespace hdhomerun
     private unsafe void Cleanup()
     {
       hdhomerun_device_destroy(hd);
-      THDHomeRunDeviceInput tHDHomeRunDeviceInput = InputFirst();
+      THDHomeRunDeviceInput input = InputFirst();
       InputIterateComplete();
-      if (tHDHomeRunDeviceInput != null)
+      if (input != null)
       {
         do
         {
-          RemoveInput(tHDHomeRunDeviceInput);
-          tHDHomeRunDeviceInput = InputFirst();
+          RemoveInput(input);
+          input = InputFirst();
           InputIterateComplete();
         }
-        while (tHDHomeRunDeviceInput != null);
+        while (input != null);
       }
     }
 
     public THDHomeRunDeviceInput InputFind(string Name)
     {
-      THDHomeRunDeviceInput tHDHomeRunDeviceInput = InputFirst();
-      if (tHDHomeRunDeviceInput != null)
+      THDHomeRunDeviceInput input = InputFirst();
+      if (input != null)
       {
-        while (!(tHDHomeRunDeviceInput.Name == Name))
+        while (input.Name != Name)
         {
-          tHDHomeRunDeviceInput = InputNext();
-          if (tHDHomeRunDeviceInput == null)
+          input = InputNext();
+          if (input == null)
           {
             break;
           }
         }
       }
       InputIterateComplete();
-      return tHDHomeRunDeviceInput;
+      return input;
     }
 
     public void InputIterateComplete()
@@ -276,39 +275,39 @@ namespace hdhomerun
 
     public THDHomeRunDeviceTuner TunerFind(string Name)
     {
-      THDHomeRunDeviceTuner tHDHomeRunDeviceTuner = TunerFirst();
-      if (tHDHomeRunDeviceTuner != null)
+      THDHomeRunDeviceTuner tuner = TunerFirst();
+      if (tuner != null)
       {
-        while (!(tHDHomeRunDeviceTuner.Name == Name))
+        while (tuner.Name != Name)
         {
-          tHDHomeRunDeviceTuner = TunerNext();
-          if (tHDHomeRunDeviceTuner == null)
+          tuner = TunerNext();
+          if (tuner == null)
           {
             break;
           }
         }
       }
       TunerIterateComplete();
-      return tHDHomeRunDeviceTuner;
+      return tuner;
     }
 
     public THDHomeRunDeviceTuner TunerFirst()
     {
-      THDHomeRunDeviceInput tHDHomeRunDeviceInput = InputFirst();
-      if (tHDHomeRunDeviceInput != null)
+      THDHomeRunDeviceInput input = InputFirst();
+      if (input != null)
       {
-        THDHomeRunDeviceTuner tHDHomeRunDeviceTuner;
+        THDHomeRunDeviceTuner tuner;
         do
         {
-          tHDHomeRunDeviceTuner = tHDHomeRunDeviceInput.TunerFirst();
-          if (tHDHomeRunDeviceTuner != null)
+          tuner = input.TunerFirst();
+          if (tuner != null)
           {
-            return tHDHomeRunDeviceTuner;
+            return tuner;
           }
-          tHDHomeRunDeviceInput.TunerIterateComplete();
-          tHDHomeRunDeviceInput = InputNext();
+          input.TunerIterateComplete();
+          input = InputNext();
         }
-        while (tHDHomeRunDeviceInput != null);
+        while (input != null);
       }
       return null;
     }
@@ -335,7 +334,7 @@ namespace hdhomerun
       }
       if (firmwareModel.Contains("dvbt"))
       {
-        if (!(firmwareModel == "hdhomerun3_dvbt") && !(firmwareModel == "hdhomerun4_dvbt"))
+        if (firmwareModel != "hdhomerun3_dvbt" && firmwareModel != "hdhomerun4_dvbt")
         {
           return "au-bcast au-cable eu-bcast eu-cable tw-bcast tw-cable";
         }
@@ -381,41 +380,40 @@ namespace hdhomerun
 
     public THDHomeRunDeviceInput AddInput(bool MultipleInputs, uint FirstTunerIndex)
     {
-      THDHomeRunDeviceInput value = null;
-      Lock.AcquireWriterLock(-1);
-      value = null;
-      InputList.TryGetValue(FirstTunerIndex, out value);
-      if (value == null)
+      THDHomeRunDeviceInput input;
+      Lock.AcquireWriterLock(Timeout.Infinite);
+      InputList.TryGetValue(FirstTunerIndex, out input);
+      if (input == null)
       {
-        value = new THDHomeRunDeviceInput(this, MultipleInputs, FirstTunerIndex);
-        InputList.Add(FirstTunerIndex, value);
+        input = new THDHomeRunDeviceInput(this, MultipleInputs, FirstTunerIndex);
+        InputList.Add(FirstTunerIndex, input);
       }
       Lock.ReleaseWriterLock();
-      return value;
+      return input;
     }
 
     public void RemoveInput(THDHomeRunDeviceInput Input)
     {
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       InputList.Remove(Input.FirstTunerIndex);
       Lock.ReleaseWriterLock();
     }
 
     protected bool DetectLegacy(uint DeviceID)
     {
-      switch ((DeviceID >> 20) - 256)
+      switch (DeviceID >> 20)
       {
-        case 0u:
-          return DeviceID < 268697600u;
-        case 1u:
-        case 2u:
-        case 3u:
-        case 17u:
-        case 33u:
-        case 34u:
+        case 0x100u:
+          return DeviceID < 0x10040000u;
+        case 0x101u:
+        case 0x102u:
+        case 0x103u:
+        case 0x111u:
+        case 0x121u:
+        case 0x122u:
           return true;
-        case 32u:
-          return DeviceID < 302186496u;
+        case 0x120u:
+          return DeviceID < 0x12030000u;
       }
       return false;
     }
@@ -424,21 +422,19 @@ namespace hdhomerun
     {
       if (Discovered)
       {
-        hdhomerun_device_t* hd = this.hd;
         if (hd != null)
         {
           sbyte* modelStr = hdhomerun_device_get_model_str(hd);
           if (modelStr != null)
           {
-            string text = CStringToSystemString(modelStr);
-            return text;
+            return CStringToSystemString(modelStr);
           }
         }
       }
-      string text2 = RegistryGetValueString(string.Format("HKEY_LOCAL_MACHINE\\SOFTWARE\\Bririfen\\HDHomeRun\\Tuners\\{0}-0", Name), "Model");
-      if (text2 != null && !(text2 == ""))
+      string model = RegistryGetValueString(string.Format("HKEY_LOCAL_MACHINE\\SOFTWARE\\Bririfen\\HDHomeRun\\Tuners\\{0}-0", Name), "Model");
+      if (model != null && model != "")
       {
-        return text2;
+        return model;
       }
       return "unknown";
     }
@@ -482,7 +478,7 @@ namespace hdhomerun
 
     public ushort FoundErrorCode()
     {
-      Lock.AcquireReaderLock(-1);
+      Lock.AcquireReaderLock(Timeout.Infinite);
       ushort fFoundErrorCode = FFoundErrorCode;
       Lock.ReleaseReaderLock();
       return fFoundErrorCode;
@@ -500,64 +496,62 @@ namespace hdhomerun
 
     public THDHomeRunDeviceInput InputFind(string Name)
     {
-      THDHomeRunDevice tHDHomeRunDevice = DeviceFind(Name);
-      if (tHDHomeRunDevice == null)
+      THDHomeRunDevice device = DeviceFind(Name);
+      if (device == null)
       {
         return null;
       }
-      THDHomeRunDeviceInput result = tHDHomeRunDevice.InputFind(Name);
-      return result;
+      return device.InputFind(Name);
     }
 
     public THDHomeRunDeviceInput InputFirst()
     {
-      THDHomeRunDevice tHDHomeRunDevice = DeviceFirst();
-      if (tHDHomeRunDevice != null)
+      THDHomeRunDevice device = DeviceFirst();
+      if (device != null)
       {
-        THDHomeRunDeviceInput tHDHomeRunDeviceInput;
+        THDHomeRunDeviceInput input;
         do
         {
-          tHDHomeRunDeviceInput = tHDHomeRunDevice.InputFirst();
-          if (tHDHomeRunDeviceInput != null)
+          input = device.InputFirst();
+          if (input != null)
           {
-            return tHDHomeRunDeviceInput;
+            return input;
           }
-          tHDHomeRunDevice.InputIterateComplete();
-          tHDHomeRunDevice = DeviceNext();
+          device.InputIterateComplete();
+          device = DeviceNext();
         }
-        while (tHDHomeRunDevice != null);
+        while (device != null);
       }
       return null;
     }
 
     public THDHomeRunDeviceTuner TunerFind(string Name)
     {
-      THDHomeRunDevice tHDHomeRunDevice = DeviceFind(Name);
-      if (tHDHomeRunDevice == null)
+      THDHomeRunDevice device = DeviceFind(Name);
+      if (device == null)
       {
         return null;
       }
-      THDHomeRunDeviceTuner result = tHDHomeRunDevice.TunerFind(Name);
-      return result;
+      return device.TunerFind(Name);
     }
 
     public THDHomeRunDeviceTuner TunerFirst()
     {
-      THDHomeRunDevice tHDHomeRunDevice = DeviceFirst();
-      if (tHDHomeRunDevice != null)
+      THDHomeRunDevice device = DeviceFirst();
+      if (device != null)
       {
-        THDHomeRunDeviceTuner tHDHomeRunDeviceTuner;
+        THDHomeRunDeviceTuner tuner;
         do
         {
-          tHDHomeRunDeviceTuner = tHDHomeRunDevice.TunerFirst();
-          if (tHDHomeRunDeviceTuner != null)
+          tuner = device.TunerFirst();
+          if (tuner != null)
           {
-            return tHDHomeRunDeviceTuner;
+            return tuner;
           }
-          tHDHomeRunDevice.TunerIterateComplete();
-          tHDHomeRunDevice = DeviceNext();
+          device.TunerIterateComplete();
+          device = DeviceNext();
         }
-        while (tHDHomeRunDevice != null);
+        while (device != null);
       }
       return null;
     }
@@ -580,13 +574,12 @@ namespace hdhomerun
 
     protected bool DetectMultipleInputs(uint DeviceID)
     {
-      uint num = DeviceID >> 20;
-      switch (num)
+      switch (DeviceID >> 20)
       {
-        case 256u:
-          return DeviceID < 268566528u;
-        case 257u:
-        case 289u:
+        case 0x100u:
+          return DeviceID < 0x10020000u;
+        case 0x101u:
+        case 0x121u:
           return true;
       }
       return false;
@@ -595,45 +588,45 @@ namespace hdhomerun
     protected void DetectExecuteEntry()
     {
       FFoundErrorCode = 0;
-      THDHomeRunDevice tHDHomeRunDevice = DeviceFirst();
-      if (tHDHomeRunDevice != null)
+      THDHomeRunDevice device = DeviceFirst();
+      if (device != null)
       {
         while (true)
         {
-          tHDHomeRunDevice.Discovered = false;
-          THDHomeRunDeviceInput tHDHomeRunDeviceInput = tHDHomeRunDevice.InputFirst();
-          if (tHDHomeRunDeviceInput != null)
+          device.Discovered = false;
+          THDHomeRunDeviceInput input = device.InputFirst();
+          if (input != null)
           {
             while (true)
             {
-              tHDHomeRunDeviceInput.Discovered = false;
-              THDHomeRunDeviceTuner tHDHomeRunDeviceTuner = tHDHomeRunDeviceInput.TunerFirst();
-              if (tHDHomeRunDeviceTuner != null)
+              input.Discovered = false;
+              THDHomeRunDeviceTuner tuner = input.TunerFirst();
+              if (tuner != null)
               {
                 while (true)
                 {
-                  tHDHomeRunDeviceTuner.Discovered = false;
-                  tHDHomeRunDeviceTuner.RegRegistered = false;
-                  tHDHomeRunDeviceTuner.BDARegistered = false;
-                  tHDHomeRunDeviceTuner.DRIBDARegistered = false;
-                  tHDHomeRunDeviceTuner = tHDHomeRunDeviceInput.TunerNext();
-                  if (tHDHomeRunDeviceTuner == null)
+                  tuner.Discovered = false;
+                  tuner.RegRegistered = false;
+                  tuner.BDARegistered = false;
+                  tuner.DRIBDARegistered = false;
+                  tuner = input.TunerNext();
+                  if (tuner == null)
                   {
                     break;
                   }
                 }
               }
-              tHDHomeRunDeviceInput.TunerIterateComplete();
-              tHDHomeRunDeviceInput = tHDHomeRunDevice.InputNext();
-              if (tHDHomeRunDeviceInput == null)
+              input.TunerIterateComplete();
+              input = device.InputNext();
+              if (input == null)
               {
                 break;
               }
             }
           }
-          tHDHomeRunDevice.InputIterateComplete();
-          tHDHomeRunDevice = DeviceNext();
-          if (tHDHomeRunDevice == null)
+          device.InputIterateComplete();
+          device = DeviceNext();
+          if (device == null)
           {
             break;
           }
@@ -645,79 +638,79 @@ namespace hdhomerun
     protected void DetectExecuteCleanup()
     {
       List<THDHomeRunDevice> removeDevices = new List<THDHomeRunDevice>();
-      THDHomeRunDevice tHDHomeRunDevice = DeviceFirst();
-      if (tHDHomeRunDevice != null)
+      THDHomeRunDevice device = DeviceFirst();
+      if (device != null)
       {
         while (true)
         {
           List<THDHomeRunDeviceInput> removeInputs = new List<THDHomeRunDeviceInput>();
           bool deviceInUse = false;
-          THDHomeRunDeviceInput tHDHomeRunDeviceInput = tHDHomeRunDevice.InputFirst();
-          if (tHDHomeRunDeviceInput != null)
+          THDHomeRunDeviceInput input = device.InputFirst();
+          if (input != null)
           {
             while (true)
             {
               List<THDHomeRunDeviceTuner> removeTuners = new List<THDHomeRunDeviceTuner>();
               bool inputInUse = false;
-              THDHomeRunDeviceTuner tHDHomeRunDeviceTuner = tHDHomeRunDeviceInput.TunerFirst();
-              if (tHDHomeRunDeviceTuner != null)
+              THDHomeRunDeviceTuner tuner = input.TunerFirst();
+              if (tuner != null)
               {
                 while (true)
                 {
-                  if (!tHDHomeRunDeviceTuner.Discovered && !tHDHomeRunDeviceTuner.RegRegistered && !tHDHomeRunDeviceTuner.BDARegistered && !tHDHomeRunDeviceTuner.DRIBDARegistered)
+                  if (!tuner.Discovered && !tuner.RegRegistered && !tuner.BDARegistered && !tuner.DRIBDARegistered)
                   {
-                    removeTuners.Add(tHDHomeRunDeviceTuner);
+                    removeTuners.Add(tuner);
                   }
                   else
                   {
                     inputInUse = true;
                   }
-                  tHDHomeRunDeviceTuner = tHDHomeRunDeviceInput.TunerNext();
-                  if (tHDHomeRunDeviceTuner == null)
+                  tuner = input.TunerNext();
+                  if (tuner == null)
                   {
                     break;
                   }
                 }
               }
-              tHDHomeRunDeviceInput.TunerIterateComplete();
-              foreach (THDHomeRunDeviceTuner tuner in removeTuners)
+              input.TunerIterateComplete();
+              foreach (THDHomeRunDeviceTuner removeTuner in removeTuners)
               {
-                tHDHomeRunDeviceInput.RemoveTuner(tuner);
+                input.RemoveTuner(removeTuner);
               }
-              if (!tHDHomeRunDeviceInput.Discovered && !inputInUse)
+              if (!input.Discovered && !inputInUse)
               {
-                removeInputs.Add(tHDHomeRunDeviceInput);
+                removeInputs.Add(input);
               }
               else
               {
                 deviceInUse = true;
               }
-              tHDHomeRunDeviceInput = tHDHomeRunDevice.InputNext();
-              if (tHDHomeRunDeviceInput == null)
+              input = device.InputNext();
+              if (input == null)
               {
                 break;
               }
             }
           }
-          tHDHomeRunDevice.InputIterateComplete();
-          foreach (THDHomeRunDeviceInput input in removeInputs)
+          device.InputIterateComplete();
+          foreach (THDHomeRunDeviceInput removeInput in removeInputs)
           {
-            tHDHomeRunDevice.RemoveInput(input);
+            device.RemoveInput(removeInput);
           }
-          if (!tHDHomeRunDevice.Discovered && !deviceInUse)
+          if (!device.Discovered && !deviceInUse)
           {
-            removeDevices.Add(tHDHomeRunDevice);
+            removeDevices.Add(device);
           }
-          tHDHomeRunDevice = DeviceNext();
-          if (tHDHomeRunDevice == null)
+          device = DeviceNext();
+          if (device == null)
           {
             break;
           }
         }
       }
-      foreach (THDHomeRunDevice device in removeDevices)
+      foreach (THDHomeRunDevice removeDevice in removeDevices)
       {
-        DeviceList.Remove(device.DeviceID);
+        DeviceList.Remove(removeDevice.DeviceID);
       }
       DeviceIterateComplete();
     }
@@ -856,13 +849,11 @@ namespace hdhomerun
 
     public bool IsPlaying()
     {
-      TViewerBase viewer = Viewer;
-      if (viewer == null)
+      if (Viewer == null)
       {
         return false;
       }
-      bool result = viewer.IsPlaying();
-      return result;
+      return Viewer.IsPlaying();
     }
 
     public bool Start(TViewerTuneRequest TuneRequest)
@@ -875,25 +866,22 @@ namespace hdhomerun
       {
         return false;
       }
-      bool result = Viewer.Start(TuneRequest);
-      return result;
+      return Viewer.Start(TuneRequest);
     }
 
     public void Stop()
     {
-      TViewerBase viewer = Viewer;
-      if (viewer != null)
+      if (Viewer != null)
       {
-        viewer.Stop();
+        Viewer.Stop();
       }
     }
 
     public void Destroy()
     {
-      TViewerBase viewer = Viewer;
-      if (viewer != null)
+      if (Viewer != null)
       {
-        viewer.Destroy();
+        Viewer.Destroy();
         Viewer = null;
       }
     }
@@ -903,31 +891,26 @@ namespace hdhomerun
       InuseForm inuseForm = new InuseForm();
       if (TuneRequest.Tuner != null)
       {
-        bool result = inuseForm.LockkeyCheckNone(Title, TuneRequest.Tuner.hd, true);
-        return result;
+        return inuseForm.LockkeyCheckNone(Title, TuneRequest.Tuner.hd, true);
       }
-      THDHomeRunDeviceTuner tHDHomeRunDeviceTuner = TuneRequest.Input.TunerFirst();
-      TuneRequest.Tuner = tHDHomeRunDeviceTuner;
-      while (tHDHomeRunDeviceTuner != null)
+      TuneRequest.Tuner = TuneRequest.Input.TunerFirst();
+      while (TuneRequest.Tuner != null)
       {
         if (inuseForm.LockkeyCheckNone(Title, TuneRequest.Tuner.hd, false))
         {
           TuneRequest.Input.TunerIterateComplete();
           return true;
         }
-        tHDHomeRunDeviceTuner = TuneRequest.Input.TunerNext();
-        TuneRequest.Tuner = tHDHomeRunDeviceTuner;
+        TuneRequest.Tuner = TuneRequest.Input.TunerNext();
       }
       TuneRequest.Input.TunerIterateComplete();
       TuneRequest.Tuner = TuneRequest.Input.TunerFirst();
       TuneRequest.Input.TunerIterateComplete();
-      THDHomeRunDeviceTuner tuner = TuneRequest.Tuner;
-      if (tuner == null)
+      if (TuneRequest.Tuner == null)
       {
         return false;
       }
-      bool result2 = inuseForm.LockkeyCheckNone(Title, tuner.hd, true);
-      return result2;
+      return inuseForm.LockkeyCheckNone(Title, TuneRequest.Tuner.hd, true);
     }
   }
 
@@ -962,9 +945,8 @@ namespace hdhomerun
 
     public override void Stop()
     {
-      Lock.AcquireWriterLock(-1);
-      TViewerTuneRequest source = new TViewerTuneRequest();
-      NewTuneRequest.op_Assign(source);
+      Lock.AcquireWriterLock(Timeout.Infinite);
+      NewTuneRequest.op_Assign(new TViewerTuneRequest());
       NewTuneRequestPending = true;
       ViewerThread.Interrupt();
       Lock.ReleaseWriterLock();
@@ -972,7 +954,7 @@ namespace hdhomerun
 
     public override void Destroy()
     {
-      Lock.AcquireWriterLock(-1);
+      Lock.AcquireWriterLock(Timeout.Infinite);
       ViewerThreadRunState = false;
       ViewerThread.Interrupt();
       Lock.ReleaseWriterLock();
@@ -990,11 +972,10 @@ namespace hdhomerun
       {
         StopExe();
       }
-      hdhomerun_device_t* hd = this.hd;
       if (hd != null)
       {
         hdhomerun_device_destroy(hd);
-        this.hd = null;
+        hd = null;
       }
       hdhomerun_debug_set_prefix(dbg, null);
     }
@@ -1021,7 +1002,7 @@ namespace hdhomerun
         {
           ViewerThreadNotPlaying();
         }
-        Lock.AcquireWriterLock(-1);
+        Lock.AcquireWriterLock(Timeout.Infinite);
         if (!ViewerThreadRunState)
         {
           break;
@@ -1031,10 +1012,9 @@ namespace hdhomerun
           CurrentTuneRequest.op_Assign(NewTuneRequest);
           NewTuneRequestPending = false;
           Lock.ReleaseWriterLock();
-          TViewerTuneRequest currentTuneRequest = CurrentTuneRequest;
-          if (currentTuneRequest.Tuner != null)
+          if (CurrentTuneRequest.Tuner != null)
           {
-            ViewerThreadStartPlaying(currentTuneRequest);
+            ViewerThreadStartPlaying(CurrentTuneRequest);
           }
           else
           {
