@@ -20,7 +20,6 @@ using System.Threading;
 using System.Text.RegularExpressions;
 
 using SignalStatus;
-using hdhomerun;
 
 namespace hdhomerun
 {
@@ -171,9 +170,7 @@ namespace hdhomerun
             // The cast reads StatusColor as raw ARGB bits; values at or above 0x80000000 wrap
             // negative in the default unchecked context and keep the same bits. A colour of 0 is
             // fully transparent black, which is what a tab reset passes.
-            Color color = Color.FromArgb((int)StatusColor);
-
-            SignalStatusControl.BarColor = color;
+            SignalStatusControl.BarColor = Color.FromArgb((int)StatusColor);
             SignalStatusControl.Position = (int)Position;
         }
 
@@ -1521,10 +1518,7 @@ namespace hdhomerun
         /// </summary>
         private void Rescan(bool SelectDevice)
         {
-            unsafe
-            {
-                Module1.DebugCheckState();
-            }
+            Module1.DebugCheckState();
 
             // Detect runs before the walk so that the Discovered flags are current.
             DeviceList.Detect();
@@ -1546,8 +1540,7 @@ namespace hdhomerun
                 TreeNode device_node = DeviceTreeView.Nodes[device.Name];
                 if (device_node == null)
                 {
-                    string name = device.Name;
-                    device_node = DeviceTreeView.Nodes.Add(name, name);
+                    device_node = DeviceTreeView.Nodes.Add(device.Name, device.Name);
                 }
 
                 for (THDHomeRunDeviceTuner tuner = device.TunerFirst(); tuner != null; tuner = device.TunerNext())
@@ -1871,7 +1864,7 @@ namespace hdhomerun
             }
 
             // Convert.ToUInt16 throws if the text before the colon is not a number in range.
-            uint program = Convert.ToUInt16(SelectedProgramStr.Substring(0, index));
+            ushort program = Convert.ToUInt16(SelectedProgramStr.Substring(0, index));
             if (program == 0)
             {
                 return;
@@ -1883,7 +1876,7 @@ namespace hdhomerun
             TViewerTuneRequest Request = new TViewerTuneRequest();
             Request.Input = PlayingTuner.Input;
             Request.Tuner = PlayingTuner;
-            Request.ProgramNumber = (ushort)program;
+            Request.ProgramNumber = program;
 
             // The request gets a profile only when the device reported transcode profiles. The
             // "native" entry is sent as "none", and any other entry is sent as listed.
@@ -1946,8 +1939,7 @@ namespace hdhomerun
                 return;
             }
 
-            THDHomeRunDeviceTuner tuner = SelectedTuner;
-            if ((tuner != null) && (PlayingTuner == tuner) && ViewerManager.IsPlaying() == true)
+            if ((SelectedTuner != null) && (PlayingTuner == SelectedTuner) && ViewerManager.IsPlaying())
             {
                 ViewBtn_Click(sender, e);
             }
@@ -1980,10 +1972,8 @@ namespace hdhomerun
         /// </summary>
         private unsafe void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
-            { 
-                ViewerManager.Destroy();
-                Module1.hdhomerun_debug_flush(Module1.dbg, 2000);
-            }
+            ViewerManager.Destroy();
+            Module1.hdhomerun_debug_flush(Module1.dbg, 2000);
         }
 
         /// <summary>
@@ -2097,10 +2087,9 @@ namespace hdhomerun
                 SelectedTuner = (THDHomeRunDeviceTuner)DeviceTreeView.SelectedNode.Tag;
             }
 
-            THDHomeRunDevice device = SelectedDevice;
             // A null tag here means the node lost its device in the last sweep. The tree is
             // rebuilt instead of the tabs being filled.
-            if (device == null)
+            if (SelectedDevice == null)
             {
                 Rescan(false);
                 return;
@@ -2108,12 +2097,11 @@ namespace hdhomerun
 
             // Channel maps and transcode profiles come back as space-separated words, one combo
             // item per word.
-            string supported_channelmaps = device.DetectSupportedChannelmaps();
+            string supported_channelmaps = SelectedDevice.DetectSupportedChannelmaps();
             string[] words = supported_channelmaps.Split(new char[] { ' ' });
             for (int i = 0; i < words.Length; i++)
             {
-                string ChannelMap = words[i];
-                ChannelModulationEdit.Items.Add(ChannelMap);
+                ChannelModulationEdit.Items.Add(words[i]);
             }
 
             string supported_transcode_profiles = SelectedDevice.DetectSupportedTranscodeProfiles();
@@ -2126,8 +2114,7 @@ namespace hdhomerun
                 words = supported_transcode_profiles.Split(new char[] { ' ' });
                 for (int i = 0; i < words.Length; i++)
                 {
-                    string profile = words[i];
-                    TranscodeEdit.Items.Add(profile);
+                    TranscodeEdit.Items.Add(words[i]);
                 }
                 TranscodeEdit.SelectedIndex = 0;
             }
@@ -2154,7 +2141,7 @@ namespace hdhomerun
             }
             SystemPage.Text = system_page_title;
 
-            if (tech_support == false)
+            if (!tech_support)
             {
                 if (plotForm != null)
                 {
@@ -2296,9 +2283,9 @@ namespace hdhomerun
         /// </summary>
         private void ScriptTunerOrCmdEdit_SelectedIndexChanged(object sender, EventArgs e)
         {
-            ScriptVChannelPanel.Visible = ((ScriptTunerEdit.Text != "") && (ScriptCmdEdit.Text == "Virtual Channel")) ? true : false;
-            ScriptChannelPanel.Visible = ((ScriptTunerEdit.Text != "") && (ScriptCmdEdit.Text == "Physical Channel")) ? true : false;
-            ScriptTargetPanel.Visible = ((ScriptTunerEdit.Text != "") && (ScriptCmdEdit.Text == "Target")) ? true : false;
+            ScriptVChannelPanel.Visible = ((ScriptTunerEdit.Text != "") && (ScriptCmdEdit.Text == "Virtual Channel"));
+            ScriptChannelPanel.Visible = ((ScriptTunerEdit.Text != "") && (ScriptCmdEdit.Text == "Physical Channel"));
+            ScriptTargetPanel.Visible = ((ScriptTunerEdit.Text != "") && (ScriptCmdEdit.Text == "Target"));
 
             if (ScriptVChannelPanel.Visible)
             {
@@ -2337,12 +2324,12 @@ namespace hdhomerun
             // the tuner number.
             int Tuner = Convert.ToInt32(ScriptTunerEdit.Text.Substring(6));
 
-            string DeleteLine = string.Format("/tuner{0:D}/target {1}://{2}:{3} no_clear",
+            string AddLine = string.Format("/tuner{0:D}/target {1}://{2}:{3} no_clear",
                 Tuner, ScriptTargetProtocolEdit.Text, ScriptTargetAddressEdit.Text, ScriptTargetPortEdit.Text);
 
             string WeakInsertAfter = string.Format("/tuner{0:D}", Tuner);
             Regex DeleteRegex = new Regex(string.Format("^/tuner{0}/target\\s", Tuner));
-            ScriptAddLine(DeleteLine, DeleteRegex, WeakInsertAfter);
+            ScriptAddLine(AddLine, DeleteRegex, WeakInsertAfter);
         }
 
         private void ScriptVChannelAddBtn_Click(object sender, EventArgs e)
