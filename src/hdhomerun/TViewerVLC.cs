@@ -12,14 +12,14 @@ namespace hdhomerun
 
         public static string GetExeName()
         {
-            string InstallDir = Module1.RegistryGetValueString("HKEY_LOCAL_MACHINE\\SOFTWARE\\VideoLAN\\VLC", "");
-            if (InstallDir == null)
+            string ExeName = Module1.RegistryGetValueString("HKEY_LOCAL_MACHINE\\SOFTWARE\\VideoLAN\\VLC", "");
+            if (ExeName == null)
                 return null;
 
-            if (!System.IO.File.Exists(InstallDir))
+            if (!System.IO.File.Exists(ExeName))
                 return null;
 
-            return InstallDir;
+            return ExeName;
         }
 
         public static bool IsInstalled()
@@ -30,9 +30,7 @@ namespace hdhomerun
         protected override String ViewerThreadGetCommandLine(TViewerTuneRequest TuneRequest)
         {
             string CmdOptions = "--deinterlace=-1";
-            string CmdLine = String.Format("{0} {1} udp://@127.0.0.1:{2:D}", ViewerExeName, CmdOptions, 5000);
-
-            return CmdLine;
+            return String.Format("{0} {1} udp://@127.0.0.1:{2:D}", ViewerExeName, CmdOptions, 5000);
         }
 
         protected override bool ViewerThreadStartPlaying(TViewerTuneRequest TuneRequest)
@@ -88,9 +86,8 @@ namespace hdhomerun
 
         protected override void ViewerThreadStopPlaying()
         {
-            hdhomerun_device_t* device = hd;
-            if (device != null)
-                Module1.hdhomerun_device_stream_stop(device);
+            if (hd != null)
+                Module1.hdhomerun_device_stream_stop(hd);
 
             if (StreamSock != null)
             {

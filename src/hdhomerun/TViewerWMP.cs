@@ -26,9 +26,7 @@ namespace hdhomerun
 
         protected override String ViewerThreadGetCommandLine(TViewerTuneRequest TuneRequest)
         {
-            string CmdLine = String.Format("{0} hdhomerun://{1}/current", ViewerExeName, TuneRequest.Tuner.Name);
-
-            return CmdLine;
+            return String.Format("{0} hdhomerun://{1}/current", ViewerExeName, TuneRequest.Tuner.Name);
         }
     }
 }

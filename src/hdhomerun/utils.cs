@@ -479,9 +479,9 @@ namespace hdhomerun
     public ushort FoundErrorCode()
     {
       Lock.AcquireReaderLock(Timeout.Infinite);
-      ushort fFoundErrorCode = FFoundErrorCode;
+      ushort errorCode = FFoundErrorCode;
       Lock.ReleaseReaderLock();
-      return fFoundErrorCode;
+      return errorCode;
     }
 
     public void DeviceIterateComplete()
