@@ -2646,7 +2646,8 @@ namespace hdhomerun
         private Label label8;
 
         /// <summary>
-        /// Holds designer components such as StatusTimer. Dispose releases them when disposing is true.
+        /// Holds designer components such as StatusTimer. Dispose releases them when disposing is
+        /// true.
         /// </summary>
         private System.ComponentModel.IContainer components;
     }
